@@ -134,7 +134,8 @@ public class GameController : MonoBehaviour
 
     void RequestBannerAd()
     {
-        if (Application.platform == RuntimePlatform.Android)
+        // One banner at a time: the store's restore at start asks again for the one Start showed.
+        if (Application.platform == RuntimePlatform.Android && adMobBannerView == null)
         {
             adMobBannerView = new BannerView(adMobAdUnitId_Banner, AdSize.Banner, AdPosition.Bottom);
             adMobBannerView.OnAdLoaded += AdMobBannerView_OnAdLoaded;
