@@ -54,14 +54,21 @@ public class GameTests
 
     static bool Shown(Component c) => c.gameObject.activeInHierarchy;
 
-    GameObject[] Next() => new[] { GameObject.Find("Bar" + (game.GameScore + 1)), GameObject.Find("Bar" + (game.GameScore + 1) + "_dup") };
+    GameObject[] Next()
+    {
+        if (!GameObject.Find("Bar" + (game.GameScore + 1)))
+            Host.Run("wait 1");    // the score counts a passed bar at the next frame
+        return new[] { GameObject.Find("Bar" + (game.GameScore + 1)), GameObject.Find("Bar" + (game.GameScore + 1) + "_dup") };
+    }
 
-    // Drags the gap between the next bar and its twin under the ball and lets the ball fall.
+    // Drags the gap between the next bar and its twin under the ball and lets the ball fall past it.
     void Pass()
     {
+        int score = game.GameScore;
         Bounds[] b = Next().Select(g => g.GetComponent<Collider2D>().bounds).OrderBy(x => x.center.x).ToArray();
         Drag(-(b[0].max.x + b[1].min.x) / 2);
-        Host.Run("wait 60");
+        for (int i = 0; i < 100 && game.GameScore == score; i++)
+            Host.Run("wait 1");
     }
 
     // Plays down to a bar with a red segment and drags the red under the ball.
@@ -189,5 +196,142 @@ public class GameTests
         EndRound();
         Assert.Equal("Game Over!", game.GameUI.gameOverText.text);
         Assert.Equal("Best Score: 100", game.GameUI.bestScoreText.text);
+    }
+
+    [Fact]
+    public void ReviveBringsTheBallBackOnceAfterTheVideo()
+    {
+        Launch();
+        EndRound();
+        GameUI ui = game.GameUI;
+        GameObject[] bars = Next();
+        Assert.Contains("Ad: rewarded video", Output(() => Host.Run("tap revive")));
+        Assert.DoesNotContain(new Component[] { ui.background, ui.gameOverText, ui.reviveText, ui.restartText, ui.rateText }, Shown);
+        Assert.False(game.IsGameActive);
+
+        Host.Run("wait 60");
+        GameObject ball = GameObject.Find("Ball");
+        Assert.True(game.IsGameActive);
+        Assert.True(ball.GetComponent<Renderer>().enabled);
+        Assert.True(ball.GetComponentsInChildren<ParticleSystem>().Single(p => p.name == "Fade").isPlaying);
+        Assert.All(bars, bar => Assert.False(bar.transform.GetChild(0).gameObject.activeSelf));
+        Assert.Equal(Color.white, ui.reviveText.color);
+        Host.Run("wait 60");
+        Assert.InRange(At("Ball").y, bars[0].transform.position.y, bars[0].transform.position.y + 1);
+
+        Assert.Contains("Ad: interstitial", Output(EndRound));
+        Assert.False(Shown(ui.reviveText));
+    }
+
+    [Fact]
+    public void BackKeyAfterARoundAndRestartReloadTheSceneKeepingTheBest()
+    {
+        Launch();
+        Host.Run("wait 60");
+        Pass();
+        Host.Run("back");
+        Assert.Same(game, GameController.Instance);
+        Assert.Equal(1, game.GameScore);
+
+        EndRound();
+        int best = game.GameScore;
+        Host.Run("back");
+        Host.Run("wait 1");    // a scene loads at the next frame
+        Assert.NotSame(game, GameController.Instance);
+        game = GameController.Instance;
+        Assert.Equal(0, game.GameScore);
+        Assert.Equal("Best Score: " + best, game.GameUI.bestScoreText.text);
+        Assert.Equal(1, BannerView.shown);
+
+        EndRound();
+        Host.Run("tap restart");
+        Assert.NotSame(game, GameController.Instance);
+        Assert.True(GameController.Instance.IsGameActive);
+    }
+
+    [Fact]
+    public void RateOpensTheStorePage()
+    {
+        Launch();
+        EndRound();
+        Assert.Contains("OpenURL market://details?id=", Output(() => Host.Run("tap rate")));
+    }
+
+    [Fact]
+    public void SoundSettingIsShownSavedAndGatesTheScoredSound()
+    {
+        Launch(() => PlayerPrefs.SetInt("SfxSetting", 0));
+        Assert.False(game.GameUI.sfxToggle.isOn);
+        Host.Run("wait 60");
+        Assert.DoesNotContain("Scored", Output(Pass));
+
+        Launch();
+        Host.Run("tap sound");
+        Assert.Equal(0, PlayerPrefs.GetInt("SfxSetting", 1));
+        Host.Run("tap sound");
+        Assert.True(game.GameUI.sfxToggle.isOn);
+        Assert.Equal(1, PlayerPrefs.GetInt("SfxSetting", 0));
+    }
+
+    [Fact]
+    public void AdsAreRequestedAtStart()
+    {
+        Launch();
+        Assert.Equal(1, BannerView.shown);
+        Assert.Equal(Color.white, game.GameUI.reviveText.color);
+        Assert.Contains("Ad: interstitial", Output(EndRound));
+    }
+
+    [Fact]
+    public void RemoveAdsIsDeclinedUnpaidAndOnceApprovedRemovesTheAds()
+    {
+        Launch();
+        GameUI ui = game.GameUI;
+        Assert.Contains("PaymentDeclined", Output(() => Host.Run("tap removeads")));
+        Assert.False(game.IsAdRemovedPaid);
+        Assert.Equal(1, BannerView.shown);
+
+        Store.approves = true;
+        Host.Run("tap removeads");
+        Assert.False(Shown(ui.adRemoveButton));
+        Assert.Equal(0, BannerView.shown);
+        Assert.Equal(1, PlayerPrefs.GetInt("AdRemovePaid", 0));
+
+        // Owned already while the saved choice is lost: the purchase restores it.
+        PlayerPrefs.DeleteAll();
+        game.BackToHome();
+        Host.Run("wait 1");
+        game = GameController.Instance;
+        Assert.Equal(1, BannerView.shown);
+        Assert.Contains("DuplicateTransaction", Output(() => Host.Run("tap removeads")));
+        Assert.True(game.IsAdRemovedPaid);
+        Assert.Equal(0, BannerView.shown);
+
+        game.BackToHome();
+        Host.Run("wait 1");
+        game = GameController.Instance;
+        Assert.False(Shown(game.GameUI.adRemoveButton));
+        Assert.Equal(0, BannerView.shown);
+        Assert.Equal(Color.white, game.GameUI.reviveText.color);
+        Assert.DoesNotContain("Ad: interstitial", Output(EndRound));
+    }
+
+    [Fact]
+    public void RestorePurchasesAsksTheStoreOnlyOnApplePlatforms()
+    {
+        Launch();
+        Assert.Contains("Not supported on this platform. Current = Android", Output(() => Host.Run("tap restore")));
+
+        Launch(() => Application.platform = RuntimePlatform.IPhonePlayer);
+        Assert.Contains("RestorePurchases continuing: True", Output(() => Host.Run("tap restore")));
+    }
+
+    [Fact]
+    public void ShareIsNeverShown()
+    {
+        Launch();
+        EndRound();
+        Assert.False(Shown(game.GameUI.shareText));
+        Assert.Contains("nothing to tap: share", Output(() => Host.Run("tap share")));
     }
 }
