@@ -114,7 +114,7 @@ public class GameTests
     public void EachBarHasATwinAndFromScoreTwoARedSegmentSizedByTheScore()
     {
         Launch();
-        Assert.Equal(1 - 4.5f * 1.25f, At("Bar1_dup").x, 3);
+        Assert.Equal(1 - 5.625f, At("Bar1_dup").x, 3);    // one screen width away
         Assert.Single(GameObject.Find("Bar1").GetComponentsInChildren<Collider2D>());
 
         foreach (var (score, min, max) in new[] { (2, 0.1f, 0.2f), (100, 0.4f, 0.5f), (300, 0.7f, 0.8f) })
@@ -139,7 +139,9 @@ public class GameTests
     public void DraggingMovesEveryBarAndWrapsOnlyDuringARound()
     {
         Launch();
+        float x2 = At("Bar2").x;
         Drag(1);
+        Assert.Equal(x2 + 1, At("Bar2").x, 3);
         Assert.Equal(2, At("Bar1").x, 3);
         Assert.Equal(2 - 5.625f, At("Bar1_dup").x, 3);
         Assert.False(Shown(game.GameUI.bestScoreText) || Shown(game.GameUI.sfxToggle) || Shown(game.GameUI.adRemoveButton));
