@@ -145,7 +145,7 @@ namespace UnityEngine
             go.transform.localScale = transform.localScale;
             foreach (Component c in components.Skip(1))
             {
-                var k = (Component)c.Clone();
+                Component k = c.Clone();
                 go.components.Add(k);
                 map[c] = k;
             }
@@ -168,9 +168,9 @@ namespace UnityEngine
             return gameObject.GetComponent<T>();
         }
 
-        internal object Clone()
+        internal Component Clone()
         {
-            object k = MemberwiseClone();
+            var k = (Component)MemberwiseClone();
             if (k is MonoBehaviour m)
                 m.started = false;
             return k;

@@ -50,6 +50,14 @@ public class GameTests
         Host.Run(FormattableString.Invariant($"drag {dx * 100}"));
     }
 
+    // Back home as the game's code does it: the scene loads at the next frame.
+    void Reload()
+    {
+        game.BackToHome();
+        Host.Run("wait 1");
+        game = GameController.Instance;
+    }
+
     static Vector3 At(string name) => GameObject.Find(name).transform.position;
 
     static bool Shown(Component c) => c.gameObject.activeInHierarchy;
@@ -301,17 +309,13 @@ public class GameTests
 
         // Owned already while the saved choice is lost: the purchase restores it.
         PlayerPrefs.DeleteAll();
-        game.BackToHome();
-        Host.Run("wait 1");
-        game = GameController.Instance;
+        Reload();
         Assert.Equal(1, BannerView.shown);
         Assert.Contains("DuplicateTransaction", Output(() => Host.Run("tap removeads")));
         Assert.True(game.IsAdRemovedPaid);
         Assert.Equal(0, BannerView.shown);
 
-        game.BackToHome();
-        Host.Run("wait 1");
-        game = GameController.Instance;
+        Reload();
         Assert.False(Shown(game.GameUI.adRemoveButton));
         Assert.Equal(0, BannerView.shown);
         Assert.Equal(Color.white, game.GameUI.reviveText.color);
