@@ -225,9 +225,12 @@ public class GameController : MonoBehaviour
         }
         else
         {
-            // If the purchase failed, ads stay on and a banner is requested.
+            // If the purchase failed, ads stay on: a banner is requested, and an interstitial if
+            // Start skipped it because ad removal was saved as paid.
             IsAdRemovedPaid = false;
             RequestBannerAd();
+            if (adMobInterstitial == null)
+                RequestInterstitialAd();
         }
     }
 

@@ -320,6 +320,11 @@ public class GameTests
         Assert.Equal(0, BannerView.shown);
         Assert.Equal(Color.white, game.GameUI.reviveText.color);
         Assert.DoesNotContain("Ad: interstitial", Output(EndRound));
+
+        // Saved as paid while the store holds no receipt: the ads come back, the interstitial too.
+        Launch(() => PlayerPrefs.SetInt("AdRemovePaid", 1));
+        Assert.Equal(1, BannerView.shown);
+        Assert.Contains("Ad: interstitial", Output(EndRound));
     }
 
     [Fact]
