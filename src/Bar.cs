@@ -47,23 +47,20 @@ public class Bar : MonoBehaviour
 
     void RepositionBarsToScreen(Transform mainBar)
     {
-        //Get Bars
-        Transform lBar = duplicateBar;
-
         //Values to compare
         float mainBarDiff = Mathf.Abs(mainBar.position.x);
-        float duplicateBarDiff = Mathf.Abs(lBar.position.x);
+        float duplicateBarDiff = Mathf.Abs(duplicateBar.position.x);
 
         //Update bars x position when going outside camera view 
         if (mainBarDiff > duplicateBarDiff)
         {
-            if (lBar.position.x <= 0)
+            if (duplicateBar.position.x <= 0)
             {
-                mainBar.position = new Vector3(lBar.position.x + screenWidth, lBar.position.y);
+                mainBar.position = new Vector3(duplicateBar.position.x + screenWidth, duplicateBar.position.y);
             }
             else
             {
-                mainBar.position = new Vector3(lBar.position.x - screenWidth, lBar.position.y);
+                mainBar.position = new Vector3(duplicateBar.position.x - screenWidth, duplicateBar.position.y);
             }
 
         }
@@ -71,11 +68,11 @@ public class Bar : MonoBehaviour
         {
             if (mainBar.position.x <= 0)
             {
-                lBar.position = new Vector3(mainBar.position.x + screenWidth, mainBar.position.y);
+                duplicateBar.position = new Vector3(mainBar.position.x + screenWidth, mainBar.position.y);
             }
             else
             {
-                lBar.position = new Vector3(mainBar.position.x - screenWidth, mainBar.position.y);
+                duplicateBar.position = new Vector3(mainBar.position.x - screenWidth, mainBar.position.y);
             }
         }
     }
