@@ -80,17 +80,17 @@ public class Bar : MonoBehaviour
     void CreateDuplicateBar(Transform mainBar)
     {
         //Create duplicate
-        Vector3 left = mainBar.position;
+        Vector3 duplicatePosition = mainBar.position;
         if (mainBar.position.x <= 0)
         {
-            left.x = mainBar.position.x + screenWidth;
+            duplicatePosition.x = mainBar.position.x + screenWidth;
         }
         else
         {
-            left.x = mainBar.position.x - screenWidth;
+            duplicatePosition.x = mainBar.position.x - screenWidth;
         }
-        left.y = mainBar.position.y;
-        GameObject barDup = Instantiate(mainBar, left, Quaternion.identity).gameObject;
+        duplicatePosition.y = mainBar.position.y;
+        GameObject barDup = Instantiate(mainBar, duplicatePosition, Quaternion.identity).gameObject;
         barDup.name = mainBar.name + "_dup";
         barDup.tag = "Bar";
         duplicateBar = barDup.transform;
