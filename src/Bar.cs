@@ -121,7 +121,7 @@ public class Bar : MonoBehaviour
         float randomXPos = whiteBar.position.x - UnityEngine.Random.Range(-maxOffset, maxOffset);
         Vector3 newPos = new Vector3(randomXPos, whiteBar.position.y, whiteBar.position.z);
         ebar.transform.position = newPos;
-        ebar.transform.SetParent(whiteBar.transform);
+        ebar.transform.SetParent(whiteBar);
     }
 
     void SetupEnemyBar()
@@ -156,7 +156,7 @@ public class Bar : MonoBehaviour
             float barSize = UnityEngine.Random.Range(minBarSize, maxBarSize);
 
             CreateEnemyBar(transform, barSize, false);
-            CreateEnemyBar(duplicateBar.transform, barSize, true);
+            CreateEnemyBar(duplicateBar, barSize, true);
         }
     }
 }
