@@ -90,14 +90,12 @@ public class Purchaser : MonoBehaviour, IStoreListener
     //Restore Ad Remove
     public void RestoreAdRemove()
     {
-        string productId = adRemoveProductId;
-
         if(!IsInitialized())
         {
             Debug.Log("RestoreAdRemove: Restore FAIL. Not initialized.");
             return;
         }
-        var p = m_StoreController.products.WithID(productId);
+        var p = m_StoreController.products.WithID(adRemoveProductId);
         if (p != null)
         {
             if (p.hasReceipt)
