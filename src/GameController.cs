@@ -317,15 +317,15 @@ public class GameController : MonoBehaviour
      */
     void CreateBar()
     {
-        // This local hides the field of the same name. It looks up the most recently created bar
-        // so the new bar can be stacked one distanceBetweenBars below it.
-        GameObject topBar = GameObject.Find("Bar" + barLevel);  // Find the GameObject that is on the highest top point. This bar should always the bar from the highest barLevel. For example: Bar1 from barLevel = 1, Bar2 from barLevel = 2, etc.
+        // The most recently created bar, so the new bar can be stacked one distanceBetweenBars
+        // below it.
+        GameObject lastBar = GameObject.Find("Bar" + barLevel);  // Find the GameObject that is on the highest top point. This bar should always the bar from the highest barLevel. For example: Bar1 from barLevel = 1, Bar2 from barLevel = 2, etc.
 
         GameObject bar; // Potential bars that are currently rendered
-        if (topBar != null)
+        if (lastBar != null)
         {
             // If the top bar exists, that means there are bars that is currently rendered. Just continue it as it is increasing its distance from the one of the top.
-            Vector3 newBarPosition = new Vector3(UnityEngine.Random.Range(-3.0f, 3.0f), topBar.transform.position.y - distanceBetweenBars, 0.0f);  // Create a random x-axis based on the top bar minus the distance of each bar
+            Vector3 newBarPosition = new Vector3(UnityEngine.Random.Range(-3.0f, 3.0f), lastBar.transform.position.y - distanceBetweenBars, 0.0f);  // Create a random x-axis based on the top bar minus the distance of each bar
 
             // Create a new bar
             bar = Instantiate(barPrefab, newBarPosition, Quaternion.identity);                    
