@@ -90,12 +90,14 @@ public class Purchaser : MonoBehaviour, IStoreListener
     //Restore Ad Remove
     public void RestoreAdRemove()
     {
+        string productId = adRemoveProductId;
+
         if(!IsInitialized())
         {
             Debug.Log("RestoreAdRemove: Restore FAIL. Not initialized.");
             return;
         }
-        var p = m_StoreController.products.WithID(adRemoveProductId);
+        var p = m_StoreController.products.WithID(productId);
         if (p != null)
         {
             if (p.hasReceipt)
